@@ -37,6 +37,7 @@ public class GameApplication : MonoBehaviour
     {
 
         TaurusUnity.init();
+        _ex_reporter = new ExceptionReporter();
 		// Overrides the Inspector value, so the buildApp guards below pass unless something sets
 		// it false later.
 		buildApp = true;
@@ -54,7 +55,6 @@ public class GameApplication : MonoBehaviour
         // Set through the properties, which apply volume and save only when the value differs from
         // the field's current 0, so a stored 0 leaves the source volume untouched.
         MusicValue = PlayerPrefs.GetInt("music", 50);
-        // If ViewLoading hasn't run Start yet, this volume isn't applied to its source.
         SoundValue = PlayerPrefs.GetInt("sound", 50);
 
         NetManager.TIMEOUT_TIME = 10;

@@ -14,6 +14,7 @@ public class VerCheck : MonoBehaviour
     public securityConnection conn;
     public bool isGFF = false;
     public bool isDXYGFF = true;
+    public string initUrl = "http://203.0.113.10:19898/NewFK/config/init.json";
     void Awake()
     {
         Instance = this;
@@ -65,7 +66,7 @@ public class VerCheck : MonoBehaviour
 
         isDXYGFF = false;
         isGFF = false;
-        string init_url = "http://203.0.113.10:19898/NewFK/config/init.json";
+        string init_url = initUrl;
         if (isGFF || isDXYGFF) {
             if (isGFF)
             {

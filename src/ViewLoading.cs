@@ -14,9 +14,9 @@ public class ViewLoading : MonoBehaviour
     void Start()
     {
 		inst = this;
-		// The source only exists after Start, so sound volume and one-shot playback depend on this
-		// having run.
+		// The source only exists after Start, so it takes the sound volume that Awake read.
 		au = gameObject.AddComponent<AudioSource>();
+		au.volume = GameApplication.Instance.SoundValue / 100.0f;
 
     }
 
