@@ -2,6 +2,7 @@
 // and the location device (GPSAddress). Not the SDKs' code. Each keeps and prints what it is given; what
 // a device would tell comes from the settings BATTERY_LEVEL, ROOM_ID, GPS_ENABLED and GPS_ADDRESS.
 using System;
+using System.Collections;
 using LuaInterface;
 
 public class PlatformAndroid
@@ -26,10 +27,16 @@ public class PlatformAndroid
 
     public float GetBatteryLevel() => float.Parse(Environment.GetEnvironmentVariable("BATTERY_LEVEL") ?? "100", System.Globalization.CultureInfo.InvariantCulture);
 
-    /// <summary>Sign-in isn't rebuilt: the answer is always "not signed in" (WeChat's auth-denied code).</summary>
+    /// <summary>Sign-in isn't rebuilt: on a later frame, as the SDK answers, it says "not signed in" (WeChat's auth-denied code).</summary>
     public void WXLogin()
     {
         Console.WriteLine("PlatformAndroid: WeChat sign-in is not available");
+        GameApplication.Instance.StartCoroutine(AnswerNotSignedIn());
+    }
+
+    private static IEnumerator AnswerNotSignedIn()
+    {
+        yield return null;
         SDKCallBack.Instance.AuthCallback?.Invoke(-4, "{}");
     }
 
