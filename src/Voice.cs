@@ -73,7 +73,7 @@ public static class Voice
     }
 
     // 16-bit PCM WAV, mono, at SamplingRate.
-    static byte[] EncodeWav(float[] samples)
+    internal static byte[] EncodeWav(float[] samples)
     {
         MemoryStream stream = new MemoryStream();
         BinaryWriter writer = new BinaryWriter(stream);

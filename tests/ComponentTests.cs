@@ -30,7 +30,7 @@ public class ComponentTests : IDisposable
             ("click", "ui/click.wav", "base/ui/b.bundle"),
         }));
         World.Bundle("base/ui/a.bundle", new Dictionary<string, byte[]> { ["logo"] = Text("L"), ["tip"] = Text("T") });
-        World.Bundle("base/ui/b.bundle", new Dictionary<string, byte[]> { ["click"] = World.Wav(new short[800]) });
+        World.Bundle("base/ui/b.bundle", new Dictionary<string, byte[]> { ["click"] = Voice.EncodeWav(new float[800]) });
         ResourcesManager.ReadAssetConfig("base/ui");
     }
 

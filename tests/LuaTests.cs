@@ -121,10 +121,10 @@ public class LuaTests : IDisposable
     public void VoiceRecordsUploadsDownloadsAndPlays()
     {
         using GameServer server = GameServer.Start();
-        short[] input = new short[16000];
+        float[] input = new float[16000];
         for (int i = 0; i < input.Length; i++)
-            input[i] = (short)(Math.Sin(i * 0.05) * 20000);
-        File.WriteAllBytes(World.Data + "/input.wav", World.Wav(input));
+            input[i] = (float)Math.Sin(i * 0.05) * 0.6f;
+        File.WriteAllBytes(World.Data + "/input.wav", Voice.EncodeWav(input));
         Environment.SetEnvironmentVariable("MICROPHONE_WAV", World.Data + "/input.wav");
         World.Scene();
         LuaState L = World.Lua();
@@ -152,7 +152,7 @@ public class LuaTests : IDisposable
         float[] samples = new float[clip.samples];
         clip.GetData(samples, 0);
         for (int i = 0; i < samples.Length; i++)
-            Assert.Equal(input[i] / 32768.0, samples[i], 0.001);
+            Assert.Equal(input[i], samples[i], 0.001);
     }
 
     [Fact]

@@ -84,28 +84,6 @@ static class World
         File.WriteAllBytes(path, GameServer.Zip(assets));
     }
 
-    /// <summary>16-bit PCM mono WAV.</summary>
-    public static byte[] Wav(short[] samples, int rate = 8000)
-    {
-        MemoryStream m = new MemoryStream();
-        BinaryWriter w = new BinaryWriter(m);
-        w.Write("RIFF"u8.ToArray());
-        w.Write(36 + samples.Length * 2);
-        w.Write("WAVEfmt "u8.ToArray());
-        w.Write(16);
-        w.Write((short)1);
-        w.Write((short)1);
-        w.Write(rate);
-        w.Write(rate * 2);
-        w.Write((short)2);
-        w.Write((short)16);
-        w.Write("data"u8.ToArray());
-        w.Write(samples.Length * 2);
-        foreach (short s in samples)
-            w.Write(s);
-        return m.ToArray();
-    }
-
     public static void Invoke(object target, string method) =>
         target.GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(target, null);
 
