@@ -52,8 +52,6 @@ namespace UnityEngine
         internal readonly List<Component> components = new List<Component>();
         private bool activeSelfField = true;
 
-        public GameObject() : this("New Game Object") { }
-
         public GameObject(string name, params Type[] components)
         {
             this.name = name;
@@ -165,8 +163,6 @@ namespace UnityEngine
         public override string name { get => gameObject.name; set => gameObject.name = value; }
 
         public T GetComponent<T>() => gameObject.GetComponent<T>();
-
-        public Component GetComponent(Type type) => gameObject.GetComponent(type);
 
         internal Component Clone()
         {
