@@ -22,16 +22,15 @@ public class ComponentTests : IDisposable
     /// <summary>base/ui: logo and tip in a.bundle, click (a sound) in b.bundle.</summary>
     private static void UiAssets()
     {
-        Directory.CreateDirectory(ResourcesManager.PACK_PATH + "base/ui");
-        File.WriteAllBytes(ResourcesManager.PACK_PATH + "base/ui/asset_config.bytes", GameServer.AssetConfig(new[]
-        {
-            ("logo", "ui/logo.txt", "base/ui/a.bundle"),
-            ("tip", "ui/tip.txt", "base/ui/a.bundle"),
-            ("click", "ui/click.wav", "base/ui/b.bundle"),
-        }));
         World.Bundle("base/ui/a.bundle", new Dictionary<string, byte[]> { ["logo"] = Text("L"), ["tip"] = Text("T") });
         World.Bundle("base/ui/b.bundle", new Dictionary<string, byte[]> { ["click"] = Voice.EncodeWav(new float[800]) });
-        ResourcesManager.ReadAssetConfig("base/ui");
+        ReadConfig("base/ui", ("logo", "ui/logo.txt", "base/ui/a.bundle"), ("tip", "ui/tip.txt", "base/ui/a.bundle"), ("click", "ui/click.wav", "base/ui/b.bundle"));
+    }
+
+    private static void ReadConfig(string basePath, params (string, string, string)[] assets)
+    {
+        File.WriteAllBytes(ResourcesManager.PACK_PATH + basePath + "/asset_config.bytes", GameServer.AssetConfig(assets));
+        ResourcesManager.ReadAssetConfig(basePath);
     }
 
     [Fact]
@@ -81,15 +80,8 @@ public class ComponentTests : IDisposable
     public void ReadAssetConfigStopsAtAPathAlreadyRegistered()
     {
         UiAssets();
-        Directory.CreateDirectory(ResourcesManager.PACK_PATH + "base/more");
-        File.WriteAllBytes(ResourcesManager.PACK_PATH + "base/more/asset_config.bytes", GameServer.AssetConfig(new[]
-        {
-            ("star", "more/star.txt", "base/more/c.bundle"),
-            ("logo", "ui/logo.txt", "base/more/c.bundle"),
-            ("moon", "more/moon.txt", "base/more/c.bundle"),
-        }));
         World.Bundle("base/more/c.bundle", new Dictionary<string, byte[]> { ["star"] = Text("S"), ["moon"] = Text("M") });
-        ResourcesManager.ReadAssetConfig("base/more");
+        ReadConfig("base/more", ("star", "more/star.txt", "base/more/c.bundle"), ("logo", "ui/logo.txt", "base/more/c.bundle"), ("moon", "more/moon.txt", "base/more/c.bundle"));
         Assert.Equal("S", ResourcesManager.LoadObject<TextAsset>("more/star.txt").text);
         Assert.Null(ResourcesManager.LoadObject<TextAsset>("more/moon.txt"));
         Assert.Equal("L", ResourcesManager.LoadObject<TextAsset>("ui/logo.txt").text);

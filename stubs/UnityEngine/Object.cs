@@ -129,12 +129,9 @@ namespace UnityEngine
             {
                 Component clone = c.Clone();
                 copy.Attach(clone);
-                if (clone is Transform t)
-                    t.children = new List<Transform>();
                 if (clone is MonoBehaviour mb)
                     Engine.behaviours.Add(mb);
             }
-            copy.transform.parentField = null;
             copy.transform.parent = parent;
             foreach (Transform child in transform)
                 child.gameObject.Copy(copy.transform);
@@ -225,6 +222,12 @@ namespace UnityEngine
     {
         internal Transform parentField;
         internal List<Transform> children = new List<Transform>();
+
+        internal override void CloneFields()
+        {
+            parentField = null;
+            children = new List<Transform>();
+        }
 
         public Vector3 localPosition { get; set; }
         public Quaternion localRotation { get; set; } = Quaternion.identity;

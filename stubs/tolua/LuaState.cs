@@ -210,7 +210,7 @@ namespace LuaInterface
         public string Name => name;
         public Type Type => type ?? typeof(object);
 
-        private LuaClass Base => baseType == null ? null : state.ClassOf(baseType) is LuaClass c && c.type != null ? c : null;
+        private LuaClass Base => baseType == null ? null : state.ClassOf(baseType);
 
         private DynValue Get(DynValue self, string key)
         {
