@@ -352,6 +352,7 @@ public class VerCheck : MonoBehaviour
     public void ShowTip(string text, Action callback)
     {
         ViewLoading.inst.textUpdate.text = text;
+        ViewLoading.inst.btnUpdate.onClick.RemoveAllListeners();
         ViewLoading.inst.btnUpdate.onClick.AddListener(() =>
         {
             if (callback != null)

@@ -68,17 +68,27 @@ public class BootTests : IDisposable
     }
 
     [Fact]
-    public void FailedDownloadShowsItsTipOnTheLoadingViewAndItsButtonRetries()
+    public void FailedDownloadsShowTheirTipsAndAClickRetriesOnlyTheLatest()
     {
+        string config = server.Root + "/config/asset_config1.0.1.json";
+        string configText = File.ReadAllText(config);
         byte[] pack = File.ReadAllBytes(Pack);
+        File.Delete(config);
         File.Delete(Pack);
         World.Scene(InitUrl);
-        World.RunUntil(() => World.Log.Contains("textUpdate: 资源包下载失败,请检查您的网络设置!"));
+        World.RunUntil(() => ViewLoading.inst.textUpdate.text == "游戏资源下载失败，请检查您的网络设置!");
+
+        File.WriteAllText(config, configText);
+        ViewLoading.inst.btnUpdate.onClick.Invoke();
+        World.RunUntil(() => ViewLoading.inst.textUpdate.text == "资源包下载失败,请检查您的网络设置!");
         Assert.Null(LuaClient.Instance);
 
         File.WriteAllBytes(Pack, pack);
         ViewLoading.inst.btnUpdate.onClick.Invoke();
         World.RunUntil(() => LuaClient.Instance != null);
+        for (int frame = 0; frame < 60; frame++)
+            Engine.RunFrame();
+        Assert.Equal(2, World.Log.Split("Main.lua: Main reached").Length);
         Assert.Equal(100f, ViewLoading.inst.bar.size);
         Assert.Equal("正在加载资源请稍后。。", ViewLoading.inst.textUpdate.text);
     }
