@@ -73,7 +73,11 @@ public class ComponentTests : IDisposable
         Assert.Same(logo, ResourcesManager.LoadObject<TextAsset>("ui/logo.txt"));
         ResourcesManager.LoadObjectByGroup<TextAsset>("ui/logo.txt", "battle");
         ResourcesManager.UnLoadGroup("battle");
-        Assert.NotSame(logo, ResourcesManager.LoadObject<TextAsset>("ui/logo.txt"));
+        TextAsset ungrouped = ResourcesManager.LoadObject<TextAsset>("ui/logo.txt");
+        Assert.NotSame(logo, ungrouped);
+        // An unloaded group is gone: unloading its name again leaves the ungrouped asset cached.
+        ResourcesManager.UnLoadGroup("battle");
+        Assert.Same(ungrouped, ResourcesManager.LoadObject<TextAsset>("ui/logo.txt"));
     }
 
     [Fact]

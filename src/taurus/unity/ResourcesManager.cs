@@ -269,6 +269,7 @@ namespace taurus.unity {
                         UnLoadBundle(entity.PackPath);
                     }
                 }
+                _groupMap.Remove(groupName);
             }
 
         }
