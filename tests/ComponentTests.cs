@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Text;
 using Game;
 using LuaInterface;
@@ -108,9 +109,16 @@ public class ComponentTests : IDisposable
         Assert.False(game.musicSource.isPlaying);
         Assert.Contains("musicSource pauses", World.Log);
         game.StopMusic = 0;
-        game.PlayMuisc("ui/click.wav");
         Engine.RunFrame();
         Assert.True(game.musicSource.isPlaying);
+
+        // Another track while one plays: the new one is heard.
+        World.Bundle("base/music/m.bundle", new Dictionary<string, byte[]> { ["bgm"] = Voice.EncodeWav(new float[1600]) });
+        ReadConfig("base/music", ("bgm", "music/bgm.wav", "base/music/m.bundle"));
+        game.PlayMuisc("music/bgm.wav");
+        Engine.RunFrame();
+        Assert.True(game.musicSource.isPlaying);
+        Assert.Contains("musicSource plays bgm", World.Log);
 
         game.MusicValue = 4;
         Engine.RunFrame();
@@ -182,18 +190,8 @@ public class ComponentTests : IDisposable
     [Fact]
     public void SmoothTrajectorySystemTurnsTheRingToTheClickedPoint()
     {
-        GameObject ring = new GameObject("ring", typeof(RectTransform));
-        RectTransform[] points = new RectTransform[4];
-        for (int i = 0; i < 4; i++)
-        {
-            GameObject point = new GameObject("p" + i, typeof(RectTransform), typeof(Button));
-            point.transform.parent = ring.transform;
-            points[i] = (RectTransform)point.transform;
-            points[i].anchoredPosition = new Vector2(i * 100, 0);
-        }
-        SmoothTrajectorySystem system = ring.AddComponent<SmoothTrajectorySystem>();
-        World.SetField(system, "movementDuration", 0.2f);
-        Engine.RunFrame();
+        SmoothTrajectorySystem system = Ring();
+        RectTransform[] points = Points(system.gameObject);
         World.Invoke(system, "RefreshPoints");
 
         points[2].GetComponent<Button>().onClick.Invoke();
@@ -208,21 +206,44 @@ public class ComponentTests : IDisposable
         Assert.Equal(new[] { 0f, 100f, 200f, 300f }, Array.ConvertAll(points, p => p.anchoredPosition.x));
     }
 
-    [Fact]
-    public void CopyPrefabCopiesTheTreeAtOriginWithScale100()
+    /// <summary>A started ring of four points 100 apart, each with a Button.</summary>
+    private static SmoothTrajectorySystem Ring()
     {
-        GameObject prefab = new GameObject("prefab");
-        prefab.transform.localPosition = new Vector3(5, 6, 7);
-        GameObject child = new GameObject("child");
-        child.transform.parent = prefab.transform;
-        child.AddComponent<Scrollbar>().size = 0.5f;
+        GameObject ring = new GameObject("ring", typeof(RectTransform));
+        for (int i = 0; i < 4; i++)
+        {
+            GameObject point = new GameObject("p" + i, typeof(RectTransform), typeof(Button));
+            point.transform.parent = ring.transform;
+            ((RectTransform)point.transform).anchoredPosition = new Vector2(i * 100, 0);
+        }
+        SmoothTrajectorySystem system = ring.AddComponent<SmoothTrajectorySystem>();
+        World.SetField(system, "movementDuration", 0.2f);
+        Engine.RunFrame();
+        return system;
+    }
 
-        GameObject copy = Utils.CopyPrefab(prefab);
-        Assert.Equal((0f, 100f), (copy.transform.localPosition.x, copy.transform.localScale.y));
-        Assert.Equal((5f, 1f), (prefab.transform.localPosition.x, prefab.transform.localScale.y));
-        Scrollbar copied = copy.transform.GetChild(0).GetComponent<Scrollbar>();
-        Assert.NotSame(child.GetComponent<Scrollbar>(), copied);
-        Assert.Equal(0.5f, copied.size);
+    private static RectTransform[] Points(GameObject ring) => ring.transform.Cast<RectTransform>().ToArray();
+
+    [Fact]
+    public void CopyPrefabCopiesTheTreeAtOriginWithScale100AndItsOwnParts()
+    {
+        SmoothTrajectorySystem ring = Ring();
+        World.Invoke(ring, "RefreshPoints");
+        ring.transform.localPosition = new Vector3(5, 6, 7);
+
+        GameObject first = Utils.CopyPrefab(ring.gameObject);
+        GameObject second = Utils.CopyPrefab(ring.gameObject);
+        Engine.RunFrame();
+        Assert.Equal((0f, 100f), (first.transform.localPosition.x, first.transform.localScale.y));
+        Assert.Equal((5f, 1f), (ring.transform.localPosition.x, ring.transform.localScale.y));
+        bool secondClicked = false;
+        Points(second)[1].GetComponent<Button>().onClick.AddListener(() => secondClicked = true);
+
+        Points(first)[1].GetComponent<Button>().onClick.Invoke();
+        World.RunUntil(() => World.Log.Contains("Sequential movement completed"));
+        Assert.Equal(new[] { 300f, 0f, 100f, 200f }, Array.ConvertAll(Points(first), p => p.anchoredPosition.x));
+        Assert.Equal(new[] { 0f, 100f, 200f, 300f }, Array.ConvertAll(Points(ring.gameObject), p => p.anchoredPosition.x));
+        Assert.False(secondClicked);
     }
 
     [Fact]

@@ -83,7 +83,20 @@ namespace UnityEngine
 
     public sealed class AudioSource : Behaviour
     {
-        public AudioClip clip { get; set; }
+        private AudioClip clipField;
+
+        /// <summary>Another clip stops the source.</summary>
+        public AudioClip clip
+        {
+            get => clipField;
+            set
+            {
+                if (value != clipField)
+                    isPlaying = false;
+                clipField = value;
+            }
+        }
+
         public float volume { get; set; } = 1f;
         public bool isPlaying { get; private set; }
 

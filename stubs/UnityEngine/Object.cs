@@ -3,6 +3,8 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Reflection;
+using UnityEngine.Events;
 
 namespace UnityEngine
 {
@@ -42,7 +44,16 @@ namespace UnityEngine
         public static T Instantiate<T>(T original) where T : Object
         {
             if (original is GameObject go)
-                return (T)(Object)go.Copy(null);
+            {
+                // The whole tree is copied first, so that each copied part can be linked to the
+                // copy's counterparts before anything in the copy wakes.
+                Dictionary<Object, Object> copies = new Dictionary<Object, Object>();
+                GameObject copy = go.Copy(null, copies);
+                foreach (Object part in copies.Values)
+                    (part as Component)?.Relink(copies);
+                copy.SetActive(copy.activeSelf);
+                return (T)(Object)copy;
+            }
             throw new NotSupportedException("Instantiate copies GameObjects only");
         }
     }
@@ -120,22 +131,23 @@ namespace UnityEngine
             return null;
         }
 
-        internal GameObject Copy(Transform parent)
+        internal GameObject Copy(Transform parent, Dictionary<Object, Object> copies)
         {
             GameObject copy = new GameObject(name);
-            copy.activeSelfField = false;
+            copies[this] = copy;
+            copy.activeSelfField = activeSelfField;
             copy.components.Clear();
             foreach (Component c in components)
             {
                 Component clone = c.Clone();
+                copies[c] = clone;
                 copy.Attach(clone);
                 if (clone is MonoBehaviour mb)
                     Engine.behaviours.Add(mb);
             }
             copy.transform.parent = parent;
             foreach (Transform child in transform)
-                child.gameObject.Copy(copy.transform);
-            copy.SetActive(activeSelfField);
+                child.gameObject.Copy(copy.transform, copies);
             return copy;
         }
 
@@ -169,6 +181,32 @@ namespace UnityEngine
         }
 
         internal virtual void CloneFields() { }
+
+        /// <summary>
+        /// In a copy, a field that points at a part of the copied tree, alone or in an array or list,
+        /// points at the copy's part; arrays and lists are the copy's own, and events start empty.
+        /// </summary>
+        internal void Relink(Dictionary<Object, Object> copies)
+        {
+            for (Type t = GetType(); t != typeof(Component); t = t.BaseType)
+                foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                    f.SetValue(this, Relinked(f.GetValue(this), copies));
+        }
+
+        private static object Relinked(object value, Dictionary<Object, Object> copies)
+        {
+            if (value is Object o)
+                return copies.TryGetValue(o, out Object copy) ? copy : o;
+            if (value is UnityEvent)
+                return Activator.CreateInstance(value.GetType());
+            IList list = value is Array array ? (IList)array.Clone()
+                : value is IList && value.GetType().IsGenericType ? (IList)Activator.CreateInstance(value.GetType(), value) : null;
+            if (list == null)
+                return value;
+            for (int i = 0; i < list.Count; i++)
+                list[i] = Relinked(list[i], copies);
+            return list;
+        }
 
         internal override void DestroyNow()
         {
