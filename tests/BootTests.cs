@@ -140,11 +140,13 @@ public class BootTests : IDisposable
     }
 
     [Fact]
-    public void DownloadFileWritesTheFileAndCallsBack()
+    public void DownloadFileWritesTheFileAndCallsBack_EvenAfterADownloadThatFailedToWrite()
     {
         LuaState L = World.Lua();
         L.DoString("function OnDone() done = true end");
         string path = World.Data + "/app.bin";
+        Game.Utils.DownloadFile(server.BaseUrl + "/Android/game.apk", World.Data + "/missing/app.bin", L.GetFunction("OnDone"));
+        World.RunUntil(() => World.Log.Contains("DirectoryNotFoundException"));
 
         Game.Utils.DownloadFile(server.BaseUrl + "/Android/game.apk", path, L.GetFunction("OnDone"));
         World.RunUntil(() => File.Exists(path));

@@ -97,7 +97,15 @@ namespace BestHTTP
             if (!end)
                 return false;
             State = pending != null ? HTTPRequestStates.Finished : HTTPRequestStates.Error;
-            callback?.Invoke(this, Response);
+            // What the callback throws is logged, and the request ends all the same.
+            try
+            {
+                callback?.Invoke(this, Response);
+            }
+            catch (Exception e)
+            {
+                Debug.LogException(e);
+            }
             return true;
         }
 
