@@ -192,7 +192,6 @@ public class ComponentTests : IDisposable
     {
         SmoothTrajectorySystem system = Ring();
         RectTransform[] points = Points(system.gameObject);
-        World.Invoke(system, "RefreshPoints");
 
         points[2].GetComponent<Button>().onClick.Invoke();
         points[3].GetComponent<Button>().onClick.Invoke();
@@ -206,7 +205,7 @@ public class ComponentTests : IDisposable
         Assert.Equal(new[] { 0f, 100f, 200f, 300f }, Array.ConvertAll(points, p => p.anchoredPosition.x));
     }
 
-    /// <summary>A started ring of four points 100 apart, each with a Button.</summary>
+    /// <summary>A started ring of four points 100 apart, each with a Button, taken by RefreshPoints.</summary>
     private static SmoothTrajectorySystem Ring()
     {
         GameObject ring = new GameObject("ring", typeof(RectTransform));
@@ -219,6 +218,7 @@ public class ComponentTests : IDisposable
         SmoothTrajectorySystem system = ring.AddComponent<SmoothTrajectorySystem>();
         World.SetField(system, "movementDuration", 0.2f);
         Engine.RunFrame();
+        World.Invoke(system, "RefreshPoints");
         return system;
     }
 
@@ -228,7 +228,6 @@ public class ComponentTests : IDisposable
     public void CopyPrefabCopiesTheTreeAtOriginWithScale100AndItsOwnParts()
     {
         SmoothTrajectorySystem ring = Ring();
-        World.Invoke(ring, "RefreshPoints");
         ring.transform.localPosition = new Vector3(5, 6, 7);
 
         GameObject first = Utils.CopyPrefab(ring.gameObject);
