@@ -16,6 +16,7 @@ static class World
 {
     public static readonly string Data = Path.Combine(Path.GetTempPath(), "game-tests-" + Environment.ProcessId);
     private static StringWriter log = new StringWriter();
+    private static TextWriter console = log;
 
     // ResourcesManager and LuaConst take their folders from persistentDataPath once, as the app does.
     [ModuleInitializer]
@@ -34,10 +35,19 @@ static class World
         GameApplication.AppVersion.FillData(new Version("1.0.0"));
         GameApplication.HideSdk = false;
         log = new StringWriter();
-        Console.SetOut(TextWriter.Synchronized(log));
+        console = TextWriter.Synchronized(log);
+        Console.SetOut(console);
     }
 
-    public static string Log => log.ToString();
+    /// <summary>Read under the console's own lock, as the server's thread may be writing.</summary>
+    public static string Log
+    {
+        get
+        {
+            lock (console)
+                return log.ToString();
+        }
+    }
 
     /// <summary>The boot scene, loaded as the start loads it, and its first frame.</summary>
     public static GameApplication Scene(string initUrl = "http://127.0.0.1:1/NewFK/config/init.json")
