@@ -58,8 +58,7 @@ public class SmoothTrajectorySystem : MonoBehaviour
         // 初始化所有有效点
         for (int i = 0; i < points.Length; i++)
         {
-            // Null entries are skipped, so the list only lines up with points indices when none
-            // are null.
+            // Null entries are skipped, so a button's index is its point's place in the list.
             if (points[i] == null) continue;
             
             Button button = null;
@@ -80,7 +79,7 @@ public class SmoothTrajectorySystem : MonoBehaviour
             if (button != null)
             {
                 // Copied per iteration so each lambda keeps its own index.
-                int index = i;
+                int index = trajectoryPoints.Count - 1;
                 // Clears earlier listeners so a re-init from RefreshPoints doesn't stack a second
                 // handler per button. Listeners added elsewhere are dropped too.
                 button.onClick.RemoveAllListeners();

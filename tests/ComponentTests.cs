@@ -203,6 +203,13 @@ public class ComponentTests : IDisposable
         Assert.Contains("Clicked point is already at target position", World.Log);
         World.Invoke(system, "ResetToInitialPositions");
         Assert.Equal(new[] { 0f, 100f, 200f, 300f }, Array.ConvertAll(points, p => p.anchoredPosition.x));
+
+        // An empty slot in the inspector's array leaves each button its own point.
+        World.SetField(system, "points", new[] { points[0], null, points[1], points[2], points[3] });
+        World.Invoke(system, "InitializePoints");
+        points[3].GetComponent<Button>().onClick.Invoke();
+        World.RunUntil(() => World.Log.Split("Sequential movement completed").Length == 3);
+        Assert.Equal(new[] { 100f, 200f, 300f, 0f }, Array.ConvertAll(points, p => p.anchoredPosition.x));
     }
 
     /// <summary>A started ring of four points 100 apart, each with a Button, taken by RefreshPoints.</summary>
