@@ -140,17 +140,20 @@ public class BootTests : IDisposable
     }
 
     [Fact]
-    public void DownloadFileWritesTheFileAndCallsBack_EvenAfterADownloadThatFailedToWrite()
+    public void DownloadFileWritesTheFileAndCallsBack_EvenAfterADownloadThatFailedToWrite_AFailedOneCallsBackFalse()
     {
         LuaState L = World.Lua();
-        L.DoString("function OnDone() done = true end");
+        L.DoString("function OnDone(ok) print('downloaded: ' .. tostring(ok)) end");
         string path = World.Data + "/app.bin";
+        Game.Utils.DownloadFile(server.BaseUrl + "/Android/none.apk", path, L.GetFunction("OnDone"));
+        World.RunUntil(() => World.Log.Contains("downloaded: false"));
+        Assert.False(File.Exists(path));
+
         Game.Utils.DownloadFile(server.BaseUrl + "/Android/game.apk", World.Data + "/missing/app.bin", L.GetFunction("OnDone"));
         World.RunUntil(() => World.Log.Contains("DirectoryNotFoundException"));
 
         Game.Utils.DownloadFile(server.BaseUrl + "/Android/game.apk", path, L.GetFunction("OnDone"));
-        World.RunUntil(() => File.Exists(path));
-        L.DoString("assert(done)");
+        World.RunUntil(() => World.Log.Contains("downloaded: true"));
         Assert.Equal(File.ReadAllBytes(server.Root + "/Android/game.apk"), File.ReadAllBytes(path));
     }
 }

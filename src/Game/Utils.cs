@@ -106,19 +106,19 @@ namespace Game
         {
             HTTPManager.SendRequest(url, (request, response) =>
             {
-                // The callback runs only on a finished, successful response; on failure it is
-                // never called or disposed.
+                // The callback gets true once the file is written, false when the download failed.
+                bool done = false;
                 if (request.State == HTTPRequestStates.Finished)
                 {
                     if (request.Response.IsSuccess)
                     {
                         byte[] data = request.Response.Data;
                         File.WriteAllBytes(path, data);
-
-                        callback.Call();
-                        callback.Dispose();
+                        done = true;
                     }
                 }
+                callback.Call(done);
+                callback.Dispose();
             });
         }
     }
