@@ -221,8 +221,6 @@ public class Hotupdate{
             url = string.Format("{0}/{1}/{2}","http://"+VerCheck.Instance.conn.ip+":"+VerCheck.Instance.conn.port+"/NewFKNB",os_name,name);
         }
 
-		url = string.Format("{0}/{1}/{2}",PackUrl,os_name,name);
-
 		if(Application.platform == RuntimePlatform.WindowsEditor){
 			Debugger.Log("url:"+url);
 		}
