@@ -244,7 +244,7 @@ public class Hotupdate{
 			}
 
 		}
-
+		request.Dispose();
 	}
 
 	bool __ShowTip(string text,Action callback){
