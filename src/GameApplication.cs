@@ -148,6 +148,7 @@ public class GameApplication : MonoBehaviour
             // Scripts always receive 1; the platform callback passes no result.
             _share_callback.Call<int>(1);
             _share_callback.Dispose();
+            _share_callback = null;
         }
     }
     #endregion
