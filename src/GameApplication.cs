@@ -116,8 +116,7 @@ public class GameApplication : MonoBehaviour
     public void UnExtendLua(LuaTable game_data)
     {
         string bundle = (string)game_data["bundle"];
-        // Example: bundle "a.b" maps to folder "a/b". Files in subfolders get keys without the
-        // subfolder name.
+        // Example: bundle "a.b" maps to folder "a/b", and its file "c/d.lua" to key "a.b.c.d".
         string folder = bundle.Replace('.', '/');
 
         string folder_path = LuaConst.luaResDir + "/" + folder;
@@ -126,7 +125,7 @@ public class GameApplication : MonoBehaviour
         string[] files = System.IO.Directory.GetFiles(folder_path, "*.lua", System.IO.SearchOption.AllDirectories);
         foreach (string f in files)
         {
-            string key = bundle + "." + System.IO.Path.GetFileNameWithoutExtension(f);
+            string key = bundle + "." + System.IO.Path.GetRelativePath(folder_path, System.IO.Path.ChangeExtension(f, null)).Replace(System.IO.Path.DirectorySeparatorChar, '.');
             LuaClient client = LuaClient.Instance;
             ((DSLuaClient)client).Reload(key);
         }
