@@ -125,6 +125,11 @@ public class VerCheck : MonoBehaviour
                 init_config_str = request.text;
                 GameApplication.Instance.GameInfo = init_config_str;
                 Hashtable data = MiniJSON.Json.Deserialize(init_config_str) as Hashtable;
+                if (data == null)
+                {
+                    ShowTip("资源配置下载失败，请检查您的网络设置!", () => { StartCoroutine(CheckNet()); });
+                    yield break;
+                }
                 Hotupdate.PackUrl = (string)data["pack_url"];
                 Hashtable _plat_data = null;
                 _plat_data = data["Android"] as Hashtable;
