@@ -16,18 +16,10 @@ public class LuaUIBtnScale : MonoBehaviour
 			return;
 		}
 		// With distance 2 and duration 1, the tween completes in 0.5 seconds.
-		this.floTime += Time.deltaTime * (float)this.distance;
-		float num = Mathf.Clamp01(this.floTime / this.duration);
-		float num2;
-		if (this.isScalingDown)
-		{
-			num2 = Mathf.Lerp(this.floStart, this.floEnd, num);
-		}
-		else
-		{
-			num2 = Mathf.Lerp(this.floStart, this.floEnd, num);
-		}
-		base.transform.localScale = Vector3.one * num2;
+		this.floTime += Time.deltaTime * this.distance;
+		float progress = Mathf.Clamp01(this.floTime / this.duration);
+		float scale = Mathf.Lerp(this.floStart, this.floEnd, progress);
+		base.transform.localScale = Vector3.one * scale;
 		// Snap to the exact end value and pin floTime, so a reversed replay starts from this end.
 		if (((this.distance > 0 && this.floTime >= this.duration) || (this.distance < 0 && this.floTime <= 0f)) && this.booPlay)
 		{
@@ -37,7 +29,7 @@ public class LuaUIBtnScale : MonoBehaviour
 			if (this.finishCallback != null)
 			{
 				// The callback fires only once; its Lua reference is released afterwards.
-				this.finishCallback.Call(new object[0]);
+				this.finishCallback.Call();
 				this.finishCallback.Dispose();
 				this.finishCallback = null;
 			}
