@@ -19,7 +19,7 @@ public class DSLuaClient : LuaClient
         CallMain("OnApplicationActive");
     }
 
-    public void OnApplicationPause1()
+    public void OnApplicationPaused()
     {
         CallMain("OnApplicationPause");
     }

@@ -101,7 +101,7 @@ public class GameApplication : MonoBehaviour
 
             if (_luaClient != null)
             {
-                _luaClient.OnApplicationPause1();
+                _luaClient.OnApplicationPaused();
             }
         }
     }
