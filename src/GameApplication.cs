@@ -43,8 +43,7 @@ public class GameApplication : MonoBehaviour
 		buildApp = true;
 		accountTest = false;
         Instance = this;
-        // -1 is SleepTimeout.NeverSleep.
-        Screen.sleepTimeout = -1;
+        Screen.sleepTimeout = SleepTimeout.NeverSleep;
 		Application.targetFrameRate = 60;
         Application.runInBackground = true;
 		Screen.fullScreen = true;
@@ -126,8 +125,7 @@ public class GameApplication : MonoBehaviour
         foreach (string f in files)
         {
             string key = bundle + "." + System.IO.Path.GetRelativePath(folder_path, System.IO.Path.ChangeExtension(f, null)).Replace(System.IO.Path.DirectorySeparatorChar, '.');
-            LuaClient client = LuaClient.Instance;
-            ((DSLuaClient)client).Reload(key);
+            ((DSLuaClient)LuaClient.Instance).Reload(key);
         }
     }
     #region 分享
