@@ -131,8 +131,7 @@ public class VerCheck : MonoBehaviour
                     yield break;
                 }
                 Hotupdate.PackUrl = (string)data["pack_url"];
-                Hashtable _plat_data = null;
-                _plat_data = data["Android"] as Hashtable;
+                Hashtable _plat_data = data["Android"] as Hashtable;
                 object isOk = _plat_data[string.Format("check{0}",GameApplication.AppVersion.ToString())];
                 if(isOk!=null && (bool)isOk)
                 {
