@@ -39,7 +39,6 @@ public class LuaUIBtnScale : MonoBehaviour
 	public void AddPlay(LuaFunction funcFinish)
 	{
 		this.finishCallback = funcFinish;
-		this.isScalingDown = (this.floStart > this.floEnd);
 		// A negative distance plays backwards, from floEnd to floStart.
 		if (this.distance > 0)
 		{
@@ -84,6 +83,4 @@ public class LuaUIBtnScale : MonoBehaviour
 	public int distance = 1;
 
 	private LuaFunction finishCallback;
-
-	private bool isScalingDown;
 }
